@@ -1,0 +1,248 @@
+using System;
+using System.Net.Http;
+using System.Text;
+using System.IO;
+using System.Runtime.Serialization.Json;
+
+namespace InsuranceApp
+{
+    class ServerCommunication
+    {
+        string url_base;
+        string userName;
+        string password;
+        string error;
+
+        InsuranceData data;
+        HttpClient client;
+        ReturnData ret_data;
+        IdData id_data;    
+        
+        public ServerCommunication()
+        {
+            url_base = "http://203.0.113.51/";
+            userName = "<USERNAME>";
+            password = "<PASSWORD>";
+
+            client = new HttpClient();
+
+            string auth = userName + ":" + password;
+            string auth_encoded = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(auth));
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", auth_encoded);
+        }
+
+        public void resetData()
+        {
+            data = null;
+            ret_data = null;
+            id_data = null;
+            error = string.Empty;
+        }
+
+        public void saveData(string postalCode, string address, string area, string buildYear, string insuranceStartDate, string houseType, string billingPeriod, string currency)
+        {           
+            //Save input data received from UI to InsuranceData class object
+            try
+            {
+                data = new InsuranceData(postalCode, address, area, buildYear, insuranceStartDate, houseType, billingPeriod, currency);
+            }
+            catch
+            {
+                OnError(EventArgs.Empty);
+                error = "Data input";
+            }   
+        }
+
+        public string getPrice()
+        {
+            try
+            {
+                return ret_data.price.getPrice();
+            }
+            catch
+            {
+                return "Error";
+            }
+        }
+
+        public string getId()
+        {
+            try
+            {
+                return id_data.id;
+            }
+            catch
+            {
+                return "Error";
+            }
+        }
+
+        public string getCurrency()
+        {
+            try
+            {
+                return ret_data.price.getCurrency();
+            }
+            catch
+            {
+                return string.Empty;
+            }
+        }
+
+        public string getError()
+        {
+            try
+            {
+                 return error;
+            }
+            catch
+            {
+                return "Error in finding error";
+            }
+        }
+
+        public event NotificationEventHandler NotificationEvent;
+        public event NotificationEventHandler ConfirmationEvent;
+        public event NotificationEventHandler DeletionEvent;
+        public event NotificationEventHandler ErrorEvent;
+
+
+        //Called when data has been received from the server, send notification to UI
+        protected virtual void OnNotification(EventArgs e)
+        {
+            if (NotificationEvent != null)
+            {
+                NotificationEvent(this, e);
+            }
+        }
+
+        //Called when application has been received from the server, send confirmation to UI
+        protected virtual void OnConfirmation(EventArgs e)
+        {
+            if (ConfirmationEvent != null)
+            {
+                ConfirmationEvent(this, e);
+            }
+        }
+
+        //Called when application has been removed on the server, send message to UI
+        protected virtual void OnDelete(EventArgs e)
+        {
+            if (DeletionEvent != null)
+            {
+                DeletionEvent(this, e);
+            }
+        }
+
+        //Called when an error occurs, send error notification to UI
+        protected virtual void OnError(EventArgs e)
+        {
+            if (ErrorEvent != null)
+            {
+                ErrorEvent(this, e);
+            }
+        }
+
+        //Send data to server and receive result
+        public async void calculateInsurance()
+        {
+            {
+                string api = url_base + @"sellertool/prices";
+
+                //Serialize data to be sent to the server
+                DataContractJsonSerializer dataStream = new DataContractJsonSerializer(typeof(InsuranceData));
+                MemoryStream stream1 = new MemoryStream();
+                    dataStream.WriteObject(stream1, data);
+                    string data_string = Encoding.UTF8.GetString(stream1.ToArray(), 0, (int)stream1.Length);
+                var content = new StringContent(data_string, Encoding.UTF8, "application/json");
+
+                //Send data asynchronously to server
+                using (HttpResponseMessage response = await client.PostAsync(api, content))
+                using (Stream stream = await response.Content.ReadAsStreamAsync())
+                {
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ReturnData));
+                    try
+                    {
+                        ret_data = (ReturnData)serializer.ReadObject(stream);
+                    }
+                    catch
+                    {
+                        OnError(EventArgs.Empty);
+                        error = "Server communication";
+                    }
+                    if (ret_data != null)
+                        OnNotification(EventArgs.Empty);
+                }
+            }
+        }
+
+        //Send order data to server and receive result
+        public async void orderInsurance(string name, string surName, string validTo)
+        {
+            string api = url_base + @"sellertool/applications";
+
+            //Compose data to be sent to the server regarding the order of the insurance
+            if (ret_data != null)
+            {
+                OrderData order_data = new OrderData(name, surName, validTo, ret_data);
+
+                //Serialize data to be sent to the server
+                DataContractJsonSerializer orderStream = new DataContractJsonSerializer(typeof(OrderData));
+                MemoryStream stream1 = new MemoryStream();
+                orderStream.WriteObject(stream1, order_data);
+                string data_string = Encoding.UTF8.GetString(stream1.ToArray(), 0, (int)stream1.Length);
+                var content = new StringContent(data_string, Encoding.UTF8, "application/json");
+
+                //Send data asynchronously to server
+                using (HttpResponseMessage response = await client.PostAsync(api, content))
+                using (Stream stream = await response.Content.ReadAsStreamAsync())
+                {
+                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(IdData));
+                    try
+                    {
+                        id_data = (IdData)serializer.ReadObject(stream);
+                    }
+                    catch
+                    {
+                        OnError(EventArgs.Empty);
+                        error = "Server communication";
+                    }
+                    if(id_data != null)
+                        OnConfirmation(EventArgs.Empty);
+                }
+            }
+            else
+            {
+                OnError(EventArgs.Empty);
+                error = "Data";
+            }
+        }
+
+        //Send delete data to server and receive result
+        public async void deleteInsurance()
+        {
+            //Send and receive data only when ID is available
+            try
+            {
+                if (id_data != null)
+                { 
+                    string api = url_base + @"sellertool/applications/" + id_data.id;
+
+                    await client.DeleteAsync(api);
+                    HttpResponseMessage readyCheck = await client.GetAsync(api);
+                    string resultString = await readyCheck.Content.ReadAsStringAsync();
+
+                    id_data = null;
+
+                    if (resultString.Length == 0)
+                        OnDelete(EventArgs.Empty);
+                }
+            }
+            catch
+            {
+                OnError(EventArgs.Empty);
+                error = "Delete";
+            }
+        }
+    }
+}
