@@ -1,12 +1,4 @@
-using System.Runtime.InteropServices.WindowsRuntime;
 using System.Runtime.Serialization;
-using Windows.UI.Xaml;
-using Windows.UI.Xaml.Controls;
-using Windows.UI.Xaml.Controls.Primitives;
-using Windows.UI.Xaml.Data;
-using Windows.UI.Xaml.Input;
-using Windows.UI.Xaml.Media;
-using Windows.UI.Xaml.Navigation;
 
 namespace InsuranceApp {
     /// <summary>
@@ -92,6 +84,17 @@ namespace InsuranceApp {
             billingPeriod = setBillingperiod;
         }
 
+    }
+
+    /// <summary>
+    /// The prices answer, {"price":{...}}, sent back as an order's pricingParameters.
+    /// </summary>
+    [DataContract]
+    class ReturnData {
+        [DataMember(Name = "price")]
+        public PriceData price;
+
+        public ReturnData() { }
     }
 
     [DataContract]

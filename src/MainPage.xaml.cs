@@ -57,6 +57,8 @@ namespace InsuranceApp
         public MainPage()
         {
             this.InitializeComponent();
+            com = new ServerCommunication();
+            listener = new EventListener(com, this);
 
             windowWidth = Window.Current.Bounds.Width;
             windowHeight = Window.Current.Bounds.Height - 140;

@@ -6,6 +6,9 @@ using System.Runtime.Serialization.Json;
 
 namespace InsuranceApp
 {
+    //Handler of ServerCommunication's events
+    delegate void NotificationEventHandler(Object sender, EventArgs e);
+
     class ServerCommunication
     {
         string url_base;
@@ -20,7 +23,8 @@ namespace InsuranceApp
         
         public ServerCommunication()
         {
-            url_base = "http://203.0.113.51/";
+            //INSURANCE_SERVER_URL, when set, points the app at another server, e.g. http://127.0.0.1:5080/
+            url_base = Environment.GetEnvironmentVariable("INSURANCE_SERVER_URL") ?? "http://203.0.113.51/";
             userName = "<USERNAME>";
             password = "<PASSWORD>";
 
@@ -48,8 +52,8 @@ namespace InsuranceApp
             }
             catch
             {
-                OnError(EventArgs.Empty);
                 error = "Data input";
+                OnError(EventArgs.Empty);
             }   
         }
 
@@ -167,8 +171,8 @@ namespace InsuranceApp
                     }
                     catch
                     {
-                        OnError(EventArgs.Empty);
                         error = "Server communication";
+                        OnError(EventArgs.Empty);
                     }
                     if (ret_data != null)
                         OnNotification(EventArgs.Empty);
@@ -204,8 +208,8 @@ namespace InsuranceApp
                     }
                     catch
                     {
-                        OnError(EventArgs.Empty);
                         error = "Server communication";
+                        OnError(EventArgs.Empty);
                     }
                     if(id_data != null)
                         OnConfirmation(EventArgs.Empty);
@@ -213,8 +217,8 @@ namespace InsuranceApp
             }
             else
             {
-                OnError(EventArgs.Empty);
                 error = "Data";
+                OnError(EventArgs.Empty);
             }
         }
 
@@ -240,8 +244,8 @@ namespace InsuranceApp
             }
             catch
             {
-                OnError(EventArgs.Empty);
                 error = "Delete";
+                OnError(EventArgs.Empty);
             }
         }
     }
