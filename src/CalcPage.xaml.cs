@@ -13,6 +13,7 @@ using Windows.UI.Xaml.Navigation;
 using System.Globalization;
 using Windows.Data.Json;
 using Windows.Storage;
+using Windows.System;
 
 namespace InsuranceApp
 {
@@ -88,9 +89,9 @@ namespace InsuranceApp
             {
                 this.calc_postalCode_tb.Text = badInput;
             }
-            // On a failed parse postalCode is still 0, so this gives "0" and the zero check below
-            // rejects it.
-            string postalCodeString = postalCode.ToString();
+            // Sent as typed, so leading zeros stay. On a failed parse postalCode is still 0 and the
+            // zero check below rejects it.
+            string postalCodeString = this.calc_postalCode_tb.Text;
 
             string address = this.calc_address_tb.Text;
 
@@ -104,10 +105,12 @@ namespace InsuranceApp
             catch (FormatException ex) //Format not correct
             {
                 this.calc_area_tb.Text = badInput;
+                ready = false;
             }
             catch (OverflowException ex) //To big for the double container
             {
                 this.calc_area_tb.Text = badInput;
+                ready = false;
             }
             // Formatted with one decimal and the current culture's separator, e.g. 85.27 becomes
             // "85.3" (or "85,3"). This string, not area, is what gets passed to saveData.
@@ -189,10 +192,12 @@ namespace InsuranceApp
         private void calc_postalCode_tb_KeyDown(object sender, KeyRoutedEventArgs e)
         {
             // Convert.ToChar takes the VirtualKey's numeric value. Number0..Number9 are 48..57,
-            // the same codes as '0'..'9', so only the top-row digit keys get through and every
-            // other key is marked handled and dropped.
+            // the same codes as '0'..'9', so the top-row digit keys get through, and so do the
+            // number pad's digits, backspace, delete and the arrow keys; every other key is
+            // marked handled and dropped.
             char input = Convert.ToChar(e.Key);
-            if ((input < '0' || input > '9'))
+            if ((input < '0' || input > '9') && (e.Key < VirtualKey.NumberPad0 || e.Key > VirtualKey.NumberPad9)
+                && (e.Key < VirtualKey.Left || e.Key > VirtualKey.Down) && e.Key != VirtualKey.Back && e.Key != VirtualKey.Delete)
                 e.Handled = true;
         }
     }

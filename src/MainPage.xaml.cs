@@ -9,6 +9,7 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
+using Windows.System;
 using Windows.System.Display;
 using Windows.UI.Popups;
 using Windows.UI.Core;
@@ -39,7 +40,7 @@ namespace InsuranceApp
 
         public void orderConfirmation(String id)
         {
-            calc_notificationBox_tb.Text = "Confirmed\n";
+            calc_notificationBox_tb.Text = "Confirmed\n" + id;
         }
         public void orderDeleted()
         {
@@ -111,8 +112,8 @@ namespace InsuranceApp
                     flag = false;
                 }
 
-                // Leading zeros are lost here, e.g. "00100" is sent as "100".
-                String postal_str = postal.ToString();
+                // The text is sent as typed, so leading zeros stay, e.g. "00100".
+                String postal_str = calc_postalCode_tb.Text;
                 String address_str = calc_address_tb.Text;
 
                 try
@@ -153,7 +154,7 @@ namespace InsuranceApp
                     case 0: period_str = "MONTH"; break;
                     case 1: period_str = "QUARTER"; break;
                     case 2: period_str = "YEAR"; break;
-                    default: type_str = calc_billingPeriod_cb.SelectedValue.ToString(); break;
+                    default: period_str = calc_billingPeriod_cb.SelectedValue.ToString(); break;
                 }
 
                 switch (calc_currency_cb.SelectedIndex)
@@ -251,10 +252,12 @@ namespace InsuranceApp
         private void calc_postalCode_tb_KeyDown(object sender, KeyRoutedEventArgs e)
         {
             // The virtual key code is cast straight to a char. Keys whose codes fall between '0'
-            // and '9' are let through and all other keys are blocked.
+            // and '9' are let through, and so are the number pad's digits, backspace, delete and
+            // the arrow keys; all other keys are blocked.
             char key = Convert.ToChar(e.Key);
 
-            if (key < '0' || key > '9')
+            if ((key < '0' || key > '9') && (e.Key < VirtualKey.NumberPad0 || e.Key > VirtualKey.NumberPad9)
+                && (e.Key < VirtualKey.Left || e.Key > VirtualKey.Down) && e.Key != VirtualKey.Back && e.Key != VirtualKey.Delete)
             {
                 e.Handled = true;
             }

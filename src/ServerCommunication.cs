@@ -150,6 +150,9 @@ namespace InsuranceApp
         //Send data to server and receive result
         public async void calculateInsurance()
         {
+            //An answer that can't be read leaves no older price behind
+            ret_data = null;
+            try
             {
                 string api = url_base + @"sellertool/prices";
 
@@ -178,6 +181,11 @@ namespace InsuranceApp
                         OnNotification(EventArgs.Empty);
                 }
             }
+            catch
+            {
+                error = "Server communication";
+                OnError(EventArgs.Empty);
+            }
         }
 
         //Send order data to server and receive result
@@ -198,21 +206,29 @@ namespace InsuranceApp
                 var content = new StringContent(data_string, Encoding.UTF8, "application/json");
 
                 //Send data asynchronously to server
-                using (HttpResponseMessage response = await client.PostAsync(api, content))
-                using (Stream stream = await response.Content.ReadAsStreamAsync())
+                try
                 {
-                    DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(IdData));
-                    try
+                    using (HttpResponseMessage response = await client.PostAsync(api, content))
+                    using (Stream stream = await response.Content.ReadAsStreamAsync())
                     {
-                        id_data = (IdData)serializer.ReadObject(stream);
+                        DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(IdData));
+                        try
+                        {
+                            id_data = (IdData)serializer.ReadObject(stream);
+                        }
+                        catch
+                        {
+                            error = "Server communication";
+                            OnError(EventArgs.Empty);
+                        }
+                        if(id_data != null)
+                            OnConfirmation(EventArgs.Empty);
                     }
-                    catch
-                    {
-                        error = "Server communication";
-                        OnError(EventArgs.Empty);
-                    }
-                    if(id_data != null)
-                        OnConfirmation(EventArgs.Empty);
+                }
+                catch
+                {
+                    error = "Server communication";
+                    OnError(EventArgs.Empty);
                 }
             }
             else
@@ -232,9 +248,12 @@ namespace InsuranceApp
                 { 
                     string api = url_base + @"sellertool/applications/" + id_data.id;
 
-                    await client.DeleteAsync(api);
-                    HttpResponseMessage readyCheck = await client.GetAsync(api);
-                    string resultString = await readyCheck.Content.ReadAsStringAsync();
+                    //A delete that the server refuses is an error and keeps the ID, so it can be tried again
+                    using (HttpResponseMessage deleted = await client.DeleteAsync(api))
+                        deleted.EnsureSuccessStatusCode();
+                    string resultString;
+                    using (HttpResponseMessage readyCheck = await client.GetAsync(api))
+                        resultString = await readyCheck.Content.ReadAsStringAsync();
 
                     id_data = null;
 

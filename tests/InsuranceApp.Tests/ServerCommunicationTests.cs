@@ -104,6 +104,23 @@ namespace InsuranceApp.Tests
         }
 
         [Fact]
+        public async Task DeleteThatServerRefusesKeepsId()
+        {
+            ServerCommunication com = new ServerCommunication();
+            await calculate(com, "85.5");
+            await firstEvent(com, () => com.orderInsurance("Matti", "Virtanen", "01.03.2028"));
+            string id = com.getId();
+            // Deleted elsewhere first, so the server answers the app's delete with 404
+            using (HttpClient client = new HttpClient())
+            {
+                await client.DeleteAsync(server.url_base + "sellertool/applications/" + id);
+            }
+
+            Assert.Equal("Error: Delete", await firstEvent(com, com.deleteInsurance));
+            Assert.Equal(id, com.getId());
+        }
+
+        [Fact]
         public async Task OrderWithoutPriceIsDataError()
         {
             ServerCommunication com = new ServerCommunication();
@@ -118,9 +135,26 @@ namespace InsuranceApp.Tests
         [Fact]
         public async Task AnswerThatIsNotJsonIsServerCommunicationError()
         {
-            // The server can't price this area and answers 400 with an empty body
+            // The server can't price this area and answers 400 with an empty body; the price before it is gone
             ServerCommunication com = new ServerCommunication();
+            await calculate(com, "85.5");
             Assert.Equal("Error: Server communication", await calculate(com, "not an area"));
+            Assert.Equal("Error", com.getPrice());
+        }
+
+        [Fact]
+        public async Task ServerThatIsGoneIsServerCommunicationError()
+        {
+            // A price from a server of its own, which INSURANCE_SERVER_URL points at for this com alone, and which then stops
+            SellerToolServer gone = new SellerToolServer();
+            await gone.InitializeAsync();
+            ServerCommunication com = new ServerCommunication();
+            Environment.SetEnvironmentVariable("INSURANCE_SERVER_URL", server.url_base);
+            await calculate(com, "85.5");
+            await gone.DisposeAsync();
+
+            Assert.Equal("Error: Server communication", await firstEvent(com, () => com.orderInsurance("Matti", "Virtanen", "01.03.2028")));
+            Assert.Equal("Error: Server communication", await calculate(com, "85.5"));
         }
     }
 }
