@@ -157,10 +157,10 @@ namespace InsuranceApp
                 string api = url_base + @"sellertool/prices";
 
                 //Serialize data to be sent to the server
-                DataContractJsonSerializer dataStream = new DataContractJsonSerializer(typeof(InsuranceData));
-                MemoryStream stream1 = new MemoryStream();
-                    dataStream.WriteObject(stream1, data);
-                    string data_string = Encoding.UTF8.GetString(stream1.ToArray(), 0, (int)stream1.Length);
+                DataContractJsonSerializer dataSerializer = new DataContractJsonSerializer(typeof(InsuranceData));
+                MemoryStream memoryStream = new MemoryStream();
+                    dataSerializer.WriteObject(memoryStream, data);
+                    string data_string = Encoding.UTF8.GetString(memoryStream.ToArray(), 0, (int)memoryStream.Length);
                 var content = new StringContent(data_string, Encoding.UTF8, "application/json");
 
                 //Send data asynchronously to server
@@ -199,10 +199,10 @@ namespace InsuranceApp
                 OrderData order_data = new OrderData(name, surName, validTo, ret_data);
 
                 //Serialize data to be sent to the server
-                DataContractJsonSerializer orderStream = new DataContractJsonSerializer(typeof(OrderData));
-                MemoryStream stream1 = new MemoryStream();
-                orderStream.WriteObject(stream1, order_data);
-                string data_string = Encoding.UTF8.GetString(stream1.ToArray(), 0, (int)stream1.Length);
+                DataContractJsonSerializer orderSerializer = new DataContractJsonSerializer(typeof(OrderData));
+                MemoryStream memoryStream = new MemoryStream();
+                orderSerializer.WriteObject(memoryStream, order_data);
+                string data_string = Encoding.UTF8.GetString(memoryStream.ToArray(), 0, (int)memoryStream.Length);
                 var content = new StringContent(data_string, Encoding.UTF8, "application/json");
 
                 //Send data asynchronously to server
