@@ -39,7 +39,6 @@ namespace InsuranceApp
             this.calc_surName_tb.Visibility = Visibility.Collapsed;
             this.calc_order_btn.Visibility = Visibility.Collapsed;
             this.calc_validTo_dp.Visibility = Visibility.Collapsed;
-            this.calc_order_btn.Visibility = Visibility.Collapsed;
             this.calc_orderConfirm_btn.Visibility = Visibility.Collapsed;
             this.calc_delete_btn.Visibility = Visibility.Collapsed;
         }
@@ -71,7 +70,7 @@ namespace InsuranceApp
         //Save the current data, calculate a new price, display it and set the visibility of the order button to visible
         private void calc_calc_btn_Click(object sender, RoutedEventArgs e)
         {
-            String pricePerMonth = String.Empty;
+            String areaString = String.Empty;
             int postalCode = 0;
             double area = 0;
             bool ready = true;
@@ -114,9 +113,9 @@ namespace InsuranceApp
             }
             // Formatted with one decimal and the current culture's separator, e.g. 85.27 becomes
             // "85.3" (or "85,3"). This string, not area, is what gets passed to saveData.
-            pricePerMonth = String.Format("{0:0.0}", area);
+            areaString = String.Format("{0:0.0}", area);
 
-            Debug.WriteLine(area.ToString() + " -> " + pricePerMonth);
+            Debug.WriteLine(area.ToString() + " -> " + areaString);
 
             //yyyy
             String buildInYear = this.calc_buildYear_dp.Date.ToString("yyyy");
@@ -142,13 +141,13 @@ namespace InsuranceApp
                 this.calc_address_tb.Text = badInput;
             }
             //floor area
-            if (String.IsNullOrEmpty(pricePerMonth))
+            if (String.IsNullOrEmpty(areaString))
                 ready = false;
 
             // com is called only when every check above passed.
             if (ready)
             {
-                this.com.saveData(postalCodeString, address, pricePerMonth, buildInYear, insuranceStartDate, houseType, billingPeriod, currency);
+                this.com.saveData(postalCodeString, address, areaString, buildInYear, insuranceStartDate, houseType, billingPeriod, currency);
                 this.com.calculateInsurance();
                 this.calc_order_btn.Visibility = Visibility.Visible;
             }
@@ -158,10 +157,10 @@ namespace InsuranceApp
         private void calc_orderConfirm_btn_Click(object sender, RoutedEventArgs e)
         {
             String name = calc_name_tb.Text;
-            String surename = calc_surName_tb.Text;
+            String surName = calc_surName_tb.Text;
             // Same dd.MM.yyyy format as the start date.
             String validTo = calc_validTo_dp.Date.ToString("dd.MM.yyyy");
-            this.com.orderInsurance(name, surename, validTo);
+            this.com.orderInsurance(name, surName, validTo);
             this.calc_delete_btn.Visibility = Visibility.Visible;
         }
 
