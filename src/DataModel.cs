@@ -78,10 +78,10 @@ namespace InsuranceApp {
 
         public PriceData() { }
 
-        public PriceData(string setPrice, string setCurrency, string setBillingperiod) {
+        public PriceData(string setPrice, string setCurrency, string setBillingPeriod) {
             price = setPrice;
             currency = setCurrency;
-            billingPeriod = setBillingperiod;
+            billingPeriod = setBillingPeriod;
         }
 
     }
